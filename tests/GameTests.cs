@@ -63,7 +63,7 @@ public class GameTests
     }
 
     [Fact]
-    public void ArrowsAndButtonsMoveTheCatcherWhichWrapsAtTheEdges()
+    public void ArrowsAndButtonsMoveTheCatcherWhichWrapsAtTheEdge()
     {
         Start();
         Assert.Contains("catcher (-2.5, -3.3)", Command("LeftArrow 6"));
