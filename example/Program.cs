@@ -19,7 +19,6 @@ public static class Program
 
     static T Add<T>(string name) where T : Component, new() => new GameObject(name).AddComponent<T>();
 
-    // Yes and no sit on the update panel.
     static Button Wire(string name, Action press, GameObject panel = null)
     {
         var button = panel?.AddComponent<Button>() ?? Add<Button>(name);

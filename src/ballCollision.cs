@@ -2,12 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// Each ball reports one outcome to the catcher: a collision counts as a catch, and leaving the
-/// screen without one ends the round.
+/// screen without one ends its round.
 /// </summary>
 public class ballCollision : MonoBehaviour
 {
     public ct_movement Script;
     private bool catched;
+    int round;
 
     public SpriteRenderer SpriteRenderer;
 
@@ -15,6 +16,7 @@ public class ballCollision : MonoBehaviour
     void Start()
     {
         Script = GameObject.Find("catching_thing").GetComponent<ct_movement>();
+        round = Script.round;
         SpriteRenderer = gameObject.GetComponent<SpriteRenderer>();
 
         SpriteRenderer.color = Random.ColorHSV();
@@ -33,7 +35,7 @@ public class ballCollision : MonoBehaviour
     void OnBecameInvisible()
     {
         Debug.Log("Became invisible");
-        if (!catched)
+        if (!catched && round == Script.round)
         {
             Debug.Log("Not catched");
             Script.BallMissed();

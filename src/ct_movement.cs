@@ -18,6 +18,7 @@ public class ct_movement : MonoBehaviour
     public Text HighscoreDisplay;
 
     public int score;
+    public int round;
 
     bool iffago = true;
 
@@ -76,6 +77,7 @@ public class ct_movement : MonoBehaviour
 
     IEnumerator BallSpawner()
     {
+        round++;
         while(true)
         {
             // The integer overload excludes the max, so spawn x is a whole number from -8 to 7.
