@@ -96,7 +96,7 @@ public class ct_movement : MonoBehaviour
         score++;
         ScoreDisplay.text = score.ToString();
         // Each catch adds 0.05, so after 10 catches balls fall at gravity scale 1.75.
-        BallPrefab.GetComponent<Rigidbody2D>().gravityScale = BallPrefab.GetComponent<Rigidbody2D>().gravityScale+0.05f;
+        BallPrefab.GetComponent<Rigidbody2D>().gravityScale += 0.05f;
     }
 
     public void BallMissed()
@@ -126,8 +126,7 @@ public class ct_movement : MonoBehaviour
         transform.Translate(Vector2.left*Time.deltaTime*25);
         if(transform.position.x < -11)
         {
-            Vector3 screenChange = new Vector3(11, -3.3f, 0);
-            transform.position = screenChange;
+            transform.position = new Vector3(11, -3.3f, 0);
         }
     }
     
@@ -137,8 +136,7 @@ public class ct_movement : MonoBehaviour
         transform.Translate(Vector2.right*Time.deltaTime*25);
         if(transform.position.x > 11)
         {
-            Vector3 screenChange = new Vector3(-11, -3.3f, 0);
-            transform.position = screenChange;
+            transform.position = new Vector3(-11, -3.3f, 0);
         }
     }
 
