@@ -4,7 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Both GameOn and iffago must be false for game-over handling to run once; BallMissed re-arms it.
+/// Game-over handling runs once while GameOn is false and gameOverPending is true; BallMissed
+/// re-arms it.
 /// </summary>
 public class ct_movement : MonoBehaviour
 {
@@ -20,7 +21,7 @@ public class ct_movement : MonoBehaviour
     public int score;
     public int round;
 
-    bool iffago = true;
+    bool gameOverPending = true;
 
     bool KeepGoingLeft = true;
     bool KeepGoingRight = true;
@@ -45,9 +46,9 @@ public class ct_movement : MonoBehaviour
         {
             GoRight();
         }
-        // Runs only on the first frame after a miss; clearing iffago stops the highscore check
-        // repeating every frame.
-        if(!GameOn && iffago)
+        // Runs only on the first frame after a miss; clearing gameOverPending stops the highscore
+        // check repeating every frame.
+        if(!GameOn && gameOverPending)
         {
             StopCoroutine("BallSpawner");
             Debug.Log("Game over");
@@ -63,7 +64,7 @@ public class ct_movement : MonoBehaviour
             score=0;
             ScoreDisplay.text = score.ToString();
 
-            iffago = false;
+            gameOverPending = false;
         }
         if(!GameOn && Input.GetKeyDown(KeyCode.Space))
         {
@@ -103,7 +104,7 @@ public class ct_movement : MonoBehaviour
     {
         Debug.Log("BallMissed");
         GameOn=false;
-        iffago=true;
+        gameOverPending=true;
     }
 
     public void StartGameButtonClick()
